@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CreateLobbyMenu : MonoBehaviour
+{
+    public InputField inputFieldName;
+    public Button buttonCreate;
+    public Button buttonLeave;
+    public Image imageLoader;
+    
+    public ListPlayersLobby listPlayersLobby;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        RefreshButtons();
+    }
+    public void CreateLobby()
+    {
+        // An empty name does nothing. With no MultiplayerLauncher in the scene, the click does
+        // nothing either.
+        if (inputFieldName.text.Length > 0)
+        {
+            MultiplayerLauncher ml = FindObjectOfType<MultiplayerLauncher>();
+            if (ml)
+            {
+                // The buttons are swapped for the loader before the request. They return only when
+                // RefreshButtons is called again.
+                ProcessButtons();
+                ml.CreateLobby(inputFieldName.text,8);
+            }
+        }
+    }
+    public void ClickLeaveFromLobby()
+    {
+        MultiplayerLauncher ml = FindObjectOfType<MultiplayerLauncher>();
+        if (ml)
+        {
+            ProcessButtons();
+            ml.LeaveFromLobby();
+        }
+    }
+
+
+    /// <summary>
+    /// Shows exactly one of Create or Leave, depending on whether PhotonNetwork is currently in a
+    /// room. The loader is always hidden here.
+    /// </summary>
+    public void RefreshButtons()
+    {
+        buttonCreate.gameObject.SetActive(false);
+        buttonLeave.gameObject.SetActive(false);
+        imageLoader.gameObject.SetActive(false);
+        if (PhotonNetwork.room == null)
+        {
+            buttonCreate.gameObject.SetActive(true);
+        }
+        else
+        {
+            buttonLeave.gameObject.SetActive(true);
+        }
+        listPlayersLobby.Refresh();
+    }
+    public void ProcessButtons()
+    {
+        buttonCreate.gameObject.SetActive(false);
+        buttonLeave.gameObject.SetActive(false);
+        imageLoader.gameObject.SetActive(true);
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TextKilledInfo : MonoBehaviour
+{
+    public Text textLeft;
+    public Image imageIcon;
+    public Text textRight;
+    private Animator animator;
+
+    private void Awake()
+    {
+        animator = GetComponent<Animator>();
+    }
+
+    public void SetText(string strBegin, string strEnd, Sprite iconGun)
+    {
+        float sizeBetween = 20;
+        textLeft.text = strBegin;
+        textRight.text = strEnd;
+        // Without an icon, the sprite already on the image stays.
+        if (iconGun)
+        {
+            imageIcon.sprite = iconGun;
+        }
+        float offsetX = 0;
+        // Shifts all three parts by half the width difference. Left text 120 wide and right 80
+        // wide moves everything 20 right. The shift adds to current positions, so repeated calls
+        // accumulate.
+        float offsetCenter = (textLeft.preferredWidth - textRight.preferredWidth) / 2;
+
+        RectTransform rtIcon = imageIcon.GetComponent<RectTransform>();
+        RectTransform rt1 = textLeft.GetComponent<RectTransform>();
+        RectTransform rt2 = textRight.GetComponent<RectTransform>();
+
+        rtIcon.anchoredPosition += Vector2.right * (offsetCenter);
+        rt1.anchoredPosition += Vector2.right * (offsetCenter);
+        rt2.anchoredPosition += Vector2.right * (offsetCenter);
+
+    }
+    public void FinishAnimation()
+    {
+        // Removes this entry from the feed and destroys it.
+        MenuInGame.instance.panelKilledInfo.RemoveText(GetComponent<RectTransform>());
+    }
+}
