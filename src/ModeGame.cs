@@ -1,0 +1,6 @@
+public enum ModeGame {
+    DeathMatch,
+    TeamDeathMatch,
+    CaptureFlags,
+    Domination
+}

@@ -1,0 +1,8 @@
+public enum UpgradeParamType {
+    IncreasePlayerHealth,
+    IncreaseReloadSpeed,
+    IncreaseAccuracy,
+    IncreaseSizeClip,
+    IncreaseBulletSpeed,
+    IncreaseBulletDamage
+}
