@@ -19,6 +19,19 @@ public abstract class SceneTest
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
     }
 
+    /// <summary>
+    /// The example's offline match with the given bots, run past the pre-game countdown; returns the
+    /// local player.
+    /// </summary>
+    protected static UserPlayer StartMatch(ModeGame mode = ModeGame.DeathMatch, int countBots = 0, int limit = 5)
+    {
+        MatchScene.Build(mode, limit, countBots);
+        Seconds(3.2f);
+        return UserPlayer.LocalPlayerInstance;
+    }
+
+    protected static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
+
     protected static void Frames(int count)
     {
         for (int i = 0; i < count; i++) EngineLoop.Step();
