@@ -414,6 +414,10 @@ public static class MatchScene
         Manager.spawnPointsTeam1 = new[] { Child(managerGo, "spawn1a", -10, 0.1f).transform, Child(managerGo, "spawn1b", -6, 2.6f).transform };
         Manager.spawnPointsTeam2 = new[] { Child(managerGo, "spawn2a", 10, 0.1f).transform, Child(managerGo, "spawn2b", 6, 2.6f).transform };
         Manager.targetForBot = Child(managerGo, "targetForBot", 0, 0).transform;
+        Manager.prefabEffectTeleport = GameObject.CreatePrefab("EffectTeleport");
+        Manager.prefabEffectTeleport.AddComponent<ParticleSystem>();
+        Manager.prefabEffectHeadshot = GameObject.CreatePrefab("EffectHeadshot");
+        Manager.prefabEffectHeadshot.AddComponent<ParticleSystem>();
         if (mode == ModeGame.CaptureFlags)
         {
             Manager.flagTeam1 = Flag(1, -10);
