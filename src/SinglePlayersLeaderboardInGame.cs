@@ -41,6 +41,10 @@ public class SinglePlayersLeaderboardInGame : PlayersLeaderboardInGame
 
     public override void ResetPlayer(int userId)
     {
+        foreach (TeamLeaderboardScore tls in teamScores)
+        {
+            tls.ResetPlayer(userId);
+        }
     }
 
     public TeamLeaderboardScore GetTeamLeaderboard(int teamId)

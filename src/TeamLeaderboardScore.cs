@@ -147,8 +147,12 @@ public class TeamLeaderboardScore : MonoBehaviour
             {
                 yourPlace = c;
             }
-            teamKills += tps.GetPlayer().countKills;
-            teamDeath += tps.GetPlayer().countDeath;
+            // A disconnected row has no player left to count.
+            if (tps.GetPlayer())
+            {
+                teamKills += tps.GetPlayer().countKills;
+                teamDeath += tps.GetPlayer().countDeath;
+            }
         }
         textTeamName.text = "TEAM " + teamId;
         textTeamKills.text = "" + teamKills;
