@@ -415,6 +415,9 @@ public class BasePlayer : Photon.PunBehaviour, IPunObservable {
         if (UserPlayer.LocalPlayerInstance == this && MenuInGame.instance && MenuInGame.instance.playerBulletsUI) {
             MenuInGame.instance.playerBulletsUI.RefreshBullets(countBulletsInOboyma, countBulletsReserve, iconMini);
         }
+        if (UserPlayer.LocalPlayerInstance == this && MenuInTutorial.instance && MenuInTutorial.instance.playerBulletsUI) {
+            MenuInTutorial.instance.playerBulletsUI.RefreshBullets(countBulletsInOboyma, countBulletsReserve, iconMini);
+        }
         if (isReloading) {
             infoUI.ShowReloading(reloadDuration);
         }
