@@ -134,7 +134,9 @@ public class LeaderboardTests : SceneTest
 
         PhotonNetwork.offlineMode = false;
         PhotonNetwork.ConnectUsingSettings("1");
+        Frames(1);
         PhotonNetwork.CreateRoom("match", new RoomOptions { MaxPlayers = 8 }, TypedLobby.Default);
+        Frames(1);
         PhotonPlayer remote = PhotonNetwork.AddPlayerToRoom("match", "Remote");
         bot.playerId = remote.ID;
         PhotonNetwork.RemovePlayerFromRoom(remote);
