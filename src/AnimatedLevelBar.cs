@@ -66,7 +66,10 @@ public class AnimatedLevelBar : MonoBehaviour
         // example, 50 of 200 xp puts it at -389.5.
         rtXp.anchoredPosition = new Vector2(-467 + (currentValue / xpForNextLevel) * 310, 0);
 
-        // The fill stays idle until Go runs, durationHide seconds from now.
+        // The fill stays idle until Go runs, durationHide seconds from now, even when an earlier
+        // level-up left the bar running or about to resume.
+        isStart = false;
+        CancelInvoke("StartStart");
         Invoke("Go", durationHide);
     }
 

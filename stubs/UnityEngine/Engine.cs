@@ -17,6 +17,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.unscaledTime += deltaTime;
+            Input.BeginFrame();
             World.RunFrame();
         }
 
@@ -66,7 +67,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 
-        internal static void EndFrame()
+        internal static void BeginFrame()
         {
             down.Clear();
             down.UnionWith(pressed);

@@ -299,7 +299,6 @@ namespace UnityEngine
                     pendingDestroy.Remove(p);
                     DestroyNow(p.obj);
                 }
-            Input.EndFrame();
             SceneManagement.SceneManager.FinishLoad();
         }
 
