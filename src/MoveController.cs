@@ -26,6 +26,11 @@ public class MoveController : MonoBehaviour {
         if (!body) {
             return;
         }
+        // A dead player's body is kinematic and stays where it fell.
+        if (body.bodyType != RigidbodyType2D.Dynamic) {
+            body.velocity = Vector2.zero;
+            return;
+        }
 
         // Crouching holds the body in place; the run resumes when the player stands up.
         float speedX = isSitDown ? 0f : moveDirection * speedMove;

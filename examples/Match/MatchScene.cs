@@ -230,6 +230,8 @@ public static class MatchScene
         foreach (float x in new[] { -12.5f, 12.5f })
         {
             GameObject wall = Root("Wall");
+            wall.tag = "Ground";
+            wall.layer = LayerMask.NameToLayer("Ground");
             wall.transform.position = new Vector3(x, 5, 0);
             Box(wall, 1, 20, 0, false);
         }
