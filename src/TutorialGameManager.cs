@@ -66,7 +66,7 @@ public class TutorialGameManager : MonoBehaviour
     /// </summary>
     public void PlaySoundDistance(Vector3 position, AudioClip clip, float volume = 1f)
     {
-        if (!clip || !audioSource || (SoundManager.instance && !SoundManager.instance.isSound))
+        if (!clip || !audioSource || !SoundManager.instance || !SoundManager.instance.isSound)
             return;
         float distance = UserPlayer.LocalPlayerInstance ? Vector2.Distance(position, UserPlayer.LocalPlayerInstance.transform.position) : 0;
         float koef = 1f - distance / maxDistanceSound;
