@@ -13,10 +13,8 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1f / 60f)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += deltaTime;
             Input.BeginFrame();
             World.RunFrame();
         }
@@ -36,7 +34,7 @@ namespace UnityEngine
         public static void Reset()
         {
             World.Clear(false);
-            Time.time = Time.unscaledTime = Time.deltaTime = 0f;
+            Time.time = Time.deltaTime = 0f;
             Time.timeScale = 1f;
             Input.Clear();
             Resources.Clear();
@@ -48,14 +46,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, Escape, N, X, Z, Space }
+    public enum KeyCode { None, Escape, N, X, Z }
 
     public static class Input
     {
@@ -119,7 +115,6 @@ namespace UnityEngine
         public static readonly Logger unityLogger = new Logger();
 
         public static void Log(object message) { if (unityLogger.logEnabled) Console.WriteLine(message); }
-        public static void LogWarning(object message) { if (unityLogger.logEnabled) Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { if (unityLogger.logEnabled) Console.Error.WriteLine("Error: " + message); }
     }
 

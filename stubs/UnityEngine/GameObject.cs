@@ -57,8 +57,6 @@ namespace UnityEngine
             else if (was && !activeInHierarchy) World.Deactivate(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
@@ -153,7 +151,6 @@ namespace UnityEngine
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
 
-        public bool CompareTag(string t) => owner.tag == t;
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
@@ -180,8 +177,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabledValue && gameObject.activeInHierarchy;
     }
 
     public class Transform : Component, IEnumerable
@@ -213,7 +208,6 @@ namespace UnityEngine
 
         public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -279,13 +273,6 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => parentValue != null ? Vector3.Scale(parentValue.lossyScale, localScale) : localScale;
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform c in children)
-                if (c.name == childName) return c;
-            return null;
-        }
 
         /// <summary>Enumerates a copy of the children, so destroying one on the way is safe.</summary>
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
 
-        public bool IsInvoking(string methodName) => World.invokes.Exists(i => i.owner == (object)this && i.method == methodName);
-
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine, IteratorName(routine));
 
         public Coroutine StartCoroutine(string methodName)
@@ -42,8 +40,6 @@ namespace UnityEngine
             int a = n.IndexOf('<'), b = n.IndexOf('>');
             return a >= 0 && b > a ? n.Substring(a + 1, b - a - 1) : n;
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

@@ -144,8 +144,6 @@ namespace UnityEngine
             foreach (Object o in World.FindAll(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(World.FindAll(type)).ToArray();
         #endregion
     }
 

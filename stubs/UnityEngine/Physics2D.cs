@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
-    public enum ForceMode2D { Force, Impulse }
-
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "Player", "Bullet", "PlayerDead", "Flag" };
@@ -19,8 +17,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : string.Empty;
 
         public static int GetMask(params string[] layerNames)
         {
@@ -40,18 +36,6 @@ namespace UnityEngine
         public bool simulated = true;
         public Vector2 velocity;
         public float gravityScale = 1f;
-        public float mass = 1f;
-
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
-
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-        {
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.deltaTime;
-        }
     }
 
     public class Collider2D : Behaviour
@@ -101,11 +85,9 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Vector2 point;
-        public Vector2 normal;
         public float distance;
 
         public Transform transform => collider ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider ? collider.attachedRigidbody : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider;
     }
@@ -242,7 +224,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 c.GetBox(out Vector2 min, out Vector2 max);
                 if (RayBox(origin, d, min, max, out float t) && t <= distance)
-                    hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t, normal = -d });
+                    hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();

@@ -22,41 +22,20 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public Vector2 size = Vector2.one;
-        public bool flipX;
     }
 
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (Object o in World.FindAll(typeof(Camera)))
-                {
-                    var c = (Camera)o;
-                    if (c.CompareTag("MainCamera")) return c;
-                    if (first == null) first = c;
-                }
-                return first;
-            }
-        }
     }
 
-    /// <summary>Remembers the triggers and values the game sets; no clips play.</summary>
+    /// <summary>Remembers the triggers the game sets; no clips play.</summary>
     public class Animator : Behaviour
     {
         readonly HashSet<string> triggers = new HashSet<string>();
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
-        public void SetBool(string name, bool value) => values[name] = value;
-        public bool GetBool(string name) => values.TryGetValue(name, out object v) && (bool)v;
-        public void SetFloat(string name, float value) => values[name] = value;
 
         /// <summary>Stand-in call: whether a trigger is set and not reset since.</summary>
         public bool IsTriggerSet(string name) => triggers.Contains(name);

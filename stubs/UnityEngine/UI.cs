@@ -15,8 +15,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
 
@@ -26,8 +24,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }
 }
@@ -73,14 +69,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable = true;
-        public Graphic targetGraphic;
-
-        public Image image
-        {
-            get => targetGraphic as Image ?? GetComponent<Image>();
-            set => targetGraphic = value;
-        }
+        public Image image => GetComponent<Image>();
     }
 
     public class Button : Selectable
@@ -97,8 +86,6 @@ namespace UnityEngine.UI
     }
 
     public class CanvasScaler : MonoBehaviour { }
-
-    public class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.EventSystems
@@ -116,8 +103,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 delta;
-        public int pointerId;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
@@ -147,6 +132,5 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
         public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 }
