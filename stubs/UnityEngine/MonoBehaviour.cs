@@ -101,10 +101,10 @@ namespace UnityEngine
             catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
 
+        /// <summary>Physics messages reach disabled behaviours too, as in Unity.</summary>
         internal static void SendMessage(GameObject go, string name, object arg)
         {
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-                if (mb.enabled || name.StartsWith("OnTrigger") || name.StartsWith("OnCollision")) Call(mb, name, arg);
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) Call(mb, name, arg);
         }
 
         internal static IEnumerable<Object> FindAll(Type type)
