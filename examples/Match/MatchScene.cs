@@ -323,7 +323,8 @@ public static class MatchScene
         return board;
     }
 
-    static GameObject Joystick<T>(GameObject parent, string name, float x) where T : BaseJoystick
+    /// <summary>A stick 300 wide at height 200 with its event trigger and knob; it starts hidden.</summary>
+    public static GameObject Joystick<T>(GameObject parent, string name, float x) where T : BaseJoystick
     {
         GameObject go = Child(parent, name, x, 200, true);
         ((RectTransform)go.transform).sizeDelta = new Vector2(300, 300);

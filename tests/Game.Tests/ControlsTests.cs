@@ -6,17 +6,6 @@ using Xunit;
 
 public class ControlsTests : SceneTest
 {
-    static T Stick<T>(GameObject parent, float x, float y) where T : BaseJoystick
-    {
-        GameObject go = MatchScene.Child(parent, typeof(T).Name, x, y, true);
-        ((RectTransform)go.transform).sizeDelta = new Vector2(300, 300);
-        go.AddComponent<EventTrigger>();
-        go.SetActive(false);
-        T stick = go.AddComponent<T>();
-        stick.centerJoystick = MatchScene.Add<Image>(go, "centerJoystick");
-        return stick;
-    }
-
     static BaseBullet NextBullet()
     {
         for (int i = 0; i < 120; i++)
@@ -79,7 +68,7 @@ public class ControlsTests : SceneTest
         GameObject canvas = MatchScene.Menu.gameObject;
         RectTransform area = MatchScene.Child(canvas, "accessMoveRect", 400, 300, true).GetComponent<RectTransform>();
         area.sizeDelta = new Vector2(400, 400);
-        MoveJoystickFloat stick = Stick<MoveJoystickFloat>(canvas, 300, 200);
+        MoveJoystickFloat stick = MatchScene.Joystick<MoveJoystickFloat>(canvas, "moveFloat", 300).GetComponent<MoveJoystickFloat>();
         stick.bkgJoystick = stick.centerJoystick;
         stick.accessMoveRect = area;
         stick.centerJoystick = MatchScene.Add<Image>(stick.bkgJoystick.gameObject, "knob");
@@ -121,7 +110,7 @@ public class ControlsTests : SceneTest
     public void ShootSliderTurnsAndFiresLevelToEachSide()
     {
         UserPlayer user = StartMatch();
-        SliderShoot slider = Stick<SliderShoot>(MatchScene.Menu.gameObject, 1500, 200);
+        SliderShoot slider = MatchScene.Joystick<SliderShoot>(MatchScene.Menu.gameObject, "slider", 1500).GetComponent<SliderShoot>();
         slider.gameObject.SetActive(true);
         Frames(1);
         EventTrigger trigger = slider.GetComponent<EventTrigger>();

@@ -24,6 +24,20 @@ public class LeaderboardTests : SceneTest
             .ToList();
     }
 
+    /// <summary>A board that keeps a row list per team, made the HUD's board so the match fills it.</summary>
+    static TeamPlayersLeaderboardInGame TeamBoard()
+    {
+        GameObject go = MatchScene.Child(Menu.gameObject, "teamBoard", 0, 0, true);
+        go.AddComponent<Image>();
+        go.SetActive(false);
+        TeamPlayersLeaderboardInGame teamBoard = go.AddComponent<TeamPlayersLeaderboardInGame>();
+        teamBoard.prefabPlayerScore = ((SinglePlayersLeaderboardInGame)Menu.playersLeaderboard).prefabPlayerScore;
+        Menu.playersLeaderboard = teamBoard;
+        go.SetActive(true);
+        Frames(1);
+        return teamBoard;
+    }
+
     static void Kill(BasePlayer victim, BasePlayer killer) => victim.SetDamage(killer, 1000, "telo", Vector2.zero, Vector2.zero);
 
     [Fact]
@@ -78,14 +92,7 @@ public class LeaderboardTests : SceneTest
         Seconds(0.5f);
         Assert.Equal("TEAMS KILLS:", board.textTitleTopName.text);
 
-        GameObject go = MatchScene.Child(Menu.gameObject, "teamBoard", 0, 0, true);
-        go.AddComponent<Image>();
-        go.SetActive(false);
-        TeamPlayersLeaderboardInGame teamBoard = go.AddComponent<TeamPlayersLeaderboardInGame>();
-        teamBoard.prefabPlayerScore = board.prefabPlayerScore;
-        Menu.playersLeaderboard = teamBoard;
-        go.SetActive(true);
-        Frames(1);
+        TeamPlayersLeaderboardInGame teamBoard = TeamBoard();
         Assert.Equal(2, teamBoard.cellsTeam1.Count);
         Assert.Equal(2, teamBoard.cellsTeam2.Count);
         Assert.All(teamBoard.cellsTeam2, c => Assert.Equal(2, c.GetPlayer().teamId));
@@ -121,15 +128,8 @@ public class LeaderboardTests : SceneTest
     {
         UserPlayer user = StartMatch(ModeGame.TeamDeathMatch, 1);
         BotGraphMoveController bot = PausedBots()[0];
-        GameObject go = MatchScene.Child(Menu.gameObject, "teamBoard", 0, 0, true);
-        go.AddComponent<Image>();
-        go.SetActive(false);
-        TeamPlayersLeaderboardInGame teamBoard = go.AddComponent<TeamPlayersLeaderboardInGame>();
-        teamBoard.prefabPlayerScore = ((SinglePlayersLeaderboardInGame)Menu.playersLeaderboard).prefabPlayerScore;
         PlayersLeaderboardInGame single = Menu.playersLeaderboard;
-        Menu.playersLeaderboard = teamBoard;
-        go.SetActive(true);
-        Frames(1);
+        TeamPlayersLeaderboardInGame teamBoard = TeamBoard();
         Vector2 before = teamBoard.cellsTeam2[0].GetComponent<RectTransform>().anchoredPosition;
 
         PhotonNetwork.offlineMode = false;

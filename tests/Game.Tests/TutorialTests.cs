@@ -11,15 +11,6 @@ public class TutorialTests : SceneTest
     TutorialGameManager manager;
     bool mainMenuLoaded;
 
-    static GameObject Stick<T>(GameObject parent, string name, float x) where T : BaseJoystick
-    {
-        GameObject go = MatchScene.Child(parent, name, x, 200, true);
-        ((RectTransform)go.transform).sizeDelta = new Vector2(300, 300);
-        go.AddComponent<EventTrigger>();
-        go.AddComponent<T>().centerJoystick = MatchScene.Add<Image>(go, "centerJoystick");
-        return go;
-    }
-
     /// <summary>The tutorial scene: floor, five bots, the manager with its spawn point and arrows, and the menu.</summary>
     UserPlayer Build()
     {
@@ -52,8 +43,8 @@ public class TutorialTests : SceneTest
         menu.playerBulletsUI.imageMiniIcon = MatchScene.Add<Image>(menu.playerBulletsUI.gameObject, "imageMiniIcon");
         menu.playerBulletsUI.textCountBullets = MatchScene.Add<Text>(menu.playerBulletsUI.gameObject, "textCountBullets");
         menu.playerBulletsUI.rtBulletIcon = MatchScene.Child(menu.playerBulletsUI.gameObject, "bulletIcon", 0, 0, true).GetComponent<RectTransform>();
-        menu.joystickMove = Stick<MoveJoystick>(canvas, "joystickMove", 300);
-        menu.joystickAim = Stick<AimingJoystick>(canvas, "joystickAim", 1600);
+        menu.joystickMove = MatchScene.Joystick<MoveJoystick>(canvas, "joystickMove", 300);
+        menu.joystickAim = MatchScene.Joystick<AimingJoystick>(canvas, "joystickAim", 1600);
         menu.buttonReload = MatchScene.Add<Button>(canvas, "buttonReload").gameObject;
         menu.textStep0 = MatchScene.Child(canvas, "textStep0");
         menu.textStep1 = MatchScene.Child(canvas, "textStep1");
