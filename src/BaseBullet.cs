@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Flies along its rotation at moveSpeed once Run is called. It hits the first body part of another
-/// player or the ground on its way, and goes away after lifeTime either way.
+/// Flies along its rotation (mirrored when its x scale is) at moveSpeed once Run is called. It hits
+/// the first body part of another player or the ground on its way, and goes away after lifeTime
+/// either way.
 /// </summary>
 public class BaseBullet : MonoBehaviour {
     [HideInInspector] public BasePlayer parentPlayer;
@@ -29,6 +30,10 @@ public class BaseBullet : MonoBehaviour {
         }
 
         Vector2 direction = transform.rotation * Vector3.right;
+        // A bullet that a left-facing weapon mirrored flies the mirrored way.
+        if (transform.lossyScale.x < 0) {
+            direction.x = -direction.x;
+        }
         float step = moveSpeed * Time.deltaTime;
 
         // The whole step is checked, so a fast bullet can't pass through a thin part.

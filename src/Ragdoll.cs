@@ -87,7 +87,9 @@ public class Ragdoll : MonoBehaviour {
         }
 
         if (weaponSpawner) {
-            weaponSpawner.rotation = Quaternion.Euler(0f, 0f, isAiming ? aimingAngle : (isRight ? 0f : 180f));
+            // The holder turns within the body, which faces left by mirroring: there the angle is mirrored too.
+            float angle = isAiming ? aimingAngle : (isRight ? 0f : 180f);
+            weaponSpawner.localRotation = Quaternion.Euler(0f, 0f, isRight ? angle : 180f - angle);
         }
     }
 

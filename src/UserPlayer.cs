@@ -19,6 +19,7 @@ public class UserPlayer : BasePlayer {
     public void Reloading() {
         if (ragdoll && ragdoll.weapon) {
             ragdoll.weapon.StartReloading();
+            ragdoll.weapon.RefreshReloadingUI();
         }
     }
 }

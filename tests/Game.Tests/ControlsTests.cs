@@ -17,7 +17,14 @@ public class ControlsTests : SceneTest
         return null;
     }
 
-    static float Angle(BaseBullet bullet) => bullet.transform.eulerAngles.z;
+    /// <summary>The angle of the bullet's flight over the next frame.</summary>
+    static float Heading(BaseBullet bullet)
+    {
+        Vector3 from = bullet.transform.position;
+        EngineLoop.Step();
+        Vector3 step = bullet.transform.position - from;
+        return Mathf.Repeat(Mathf.Atan2(step.y, step.x) * Mathf.Rad2Deg, 360f);
+    }
 
     [Fact]
     public void MoveStickRunsJumpsCrouchesAndStops()
@@ -88,7 +95,7 @@ public class ControlsTests : SceneTest
     }
 
     [Fact]
-    public void AimStickDownAimsAt270AndTheShotsLeaveDownward()
+    public void AimStickAimsDownAndUpLeftAndTheShotsFlyThatWay()
     {
         UserPlayer user = StartMatch();
         EventTrigger trigger = MatchScene.Menu.controlRight4.GetComponent<EventTrigger>();
@@ -99,9 +106,17 @@ public class ControlsTests : SceneTest
         Assert.Equal(270f, user.ragdoll.aimingAngle, 3);
         BaseBullet bullet = NextBullet();
         Assert.Equal(270f, user.ragdoll.weapon.spawnerBullet.eulerAngles.z, 3);
-        Assert.InRange(Angle(bullet), 267.9f, 272.1f);
+        Assert.InRange(Heading(bullet), 267.9f, 272.1f);
 
-        trigger.OnPointerUp(Touch(c.x, c.y - 100));
+        trigger.OnDrag(Touch(c.x - 100, c.y + 100));
+        Assert.Equal(135f, user.ragdoll.aimingAngle, 3);
+        foreach (BaseBullet old in All<BaseBullet>()) Object.DestroyImmediate(old.gameObject);
+        bullet = NextBullet();
+        Assert.False(user.moveController.isTurnRight);
+        Assert.True(bullet.transform.position.x < user.transform.position.x);
+        Assert.InRange(Heading(bullet), 132.9f, 137.1f);
+
+        trigger.OnPointerUp(Touch(c.x - 100, c.y + 100));
         Assert.False(user.ragdoll.isAiming);
         Assert.False(user.ragdoll.weapon.isStartShoot);
     }
@@ -114,15 +129,23 @@ public class ControlsTests : SceneTest
         slider.gameObject.SetActive(true);
         Frames(1);
         EventTrigger trigger = slider.GetComponent<EventTrigger>();
+        // The back to the right-hand wall: a shot to the left must still start left of the body.
+        user.transform.position = new Vector3(11.6f, user.transform.position.y, 0);
+        Frames(1);
 
         trigger.OnPointerDown(Touch(1400, 230));
         Assert.False(user.moveController.isTurnRight);
-        Assert.InRange(Angle(NextBullet()), 177.9f, 182.1f);
+        BaseBullet bullet = NextBullet();
+        Assert.True(bullet.transform.position.x < user.transform.position.x);
+        Assert.InRange(Heading(bullet), 177.9f, 182.1f);
 
         trigger.OnDrag(Touch(1600, 170));
         Assert.True(user.moveController.isTurnRight);
         foreach (BaseBullet old in All<BaseBullet>()) Object.DestroyImmediate(old.gameObject);
-        float angle = Angle(NextBullet());
+        user.transform.position = new Vector3(0, user.transform.position.y, 0);
+        bullet = NextBullet();
+        Assert.True(bullet.transform.position.x > user.transform.position.x);
+        float angle = Heading(bullet);
         Assert.True(angle <= 2.1f || angle >= 357.9f);
 
         trigger.OnPointerUp(Touch(1600, 170));

@@ -73,6 +73,7 @@ public class WeaponsTests : SceneTest
         Animator animator = user.ragdoll.animator;
         MatchScene.PlayMenu.ClickReloading();
         Assert.False(animator.IsTriggerSet("reload"));
+        Assert.False(user.infoUI.imageReloading.gameObject.activeSelf);
 
         user.moveController.ShootStart();
         Fired(0.7f);
@@ -80,7 +81,11 @@ public class WeaponsTests : SceneTest
         Assert.Equal("5/∞", Ammo);
         MatchScene.PlayMenu.ClickReloading();
         Assert.True(animator.IsTriggerSet("reload"));
-        Seconds(1.4f);
+        Image ring = user.infoUI.imageReloading;
+        Assert.True(ring.gameObject.activeSelf);
+        Seconds(0.75f);
+        Assert.InRange(ring.fillAmount, 0.3f, 0.7f);
+        Seconds(0.65f);
         Assert.Equal("5/∞", Ammo);
         Seconds(0.2f);
         Assert.Equal("7/∞", Ammo);
