@@ -131,6 +131,7 @@ public class BotGraphMoveController : BasePlayer
         // Only one watchdog is queued at a time. Reaching the point cancels it, and otherwise the
         // step fails after delayToFail.
         Invoke(nameof(MoveResultFail), delayToFail);
+        EnabledMove();
     }
 
     private bool IsEndCurrentAction()
@@ -207,6 +208,8 @@ public class BotGraphMoveController : BasePlayer
         moveController.SetIsGrounded(true);
 
         CancelInvoke(nameof(MoveResultFail));
+        // The move is off until the next step starts, so one arrival queues one step.
+        DisabledMove();
         // After a jump there is a 0.1 to 0.6 s pause. Walking steps chain immediately.
         if (lastTypeMove != null && lastTypeMove.needJump)
             Invoke(nameof(IdentifyNextAction), UnityEngine.Random.Range(0.1f, 0.6f));
@@ -303,6 +306,8 @@ public class BotGraphMoveController : BasePlayer
 
         Transform targetR = null;
         Transform groundR = null;
+        float targetDistance = 0;
+        float groundDistance = 0;
         foreach (RaycastHit2D hit in hits)
         {
             if (hit.transform)
@@ -315,14 +320,16 @@ public class BotGraphMoveController : BasePlayer
                         if (targetR == null)
                         {
                             targetR = hit.transform;
+                            targetDistance = hit.distance;
                         }
                         else
                         {
-                            // Distances use transform positions, not hit points. The nearest enemy
-                            // part and the nearest ground are tracked separately.
-                            if (Vector2.Distance(raycastFront.position, hit.transform.position) < Vector2.Distance(raycastFront.position, targetR.position))
+                            // Distances are where the ray hit, not the objects' centres. The nearest
+                            // enemy part and the nearest ground are tracked separately.
+                            if (hit.distance < targetDistance)
                             {
                                 targetR = hit.transform;
+                                targetDistance = hit.distance;
                             }
                         }
                     }
@@ -332,12 +339,14 @@ public class BotGraphMoveController : BasePlayer
                     if (groundR == null)
                     {
                         groundR = hit.transform;
+                        groundDistance = hit.distance;
                     }
                     else
                     {
-                        if (Vector2.Distance(raycastFront.position, hit.transform.position) < Vector2.Distance(raycastFront.position, groundR.position))
+                        if (hit.distance < groundDistance)
                         {
                             groundR = hit.transform;
+                            groundDistance = hit.distance;
                         }
                     }
                 }
@@ -345,7 +354,7 @@ public class BotGraphMoveController : BasePlayer
         }
 
         // The enemy counts as hidden when the nearest ground object is closer than it.
-        if (targetR && groundR && Vector2.Distance(raycastFront.position, targetR.position) > Vector2.Distance(raycastFront.position, groundR.position))
+        if (targetR && groundR && targetDistance > groundDistance)
         {
             return false;
         }

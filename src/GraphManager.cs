@@ -28,6 +28,7 @@ public class GraphManager : MonoBehaviour
         GraphPoint[] temp = FindObjectsOfType<GraphPoint>();
         countPoints = temp.Length;
         matrixWeights = new int[countPoints, countPoints];
+        points.Clear();
         foreach (GraphPoint p in temp)
         {
             SpriteRenderer s = p.GetComponent<SpriteRenderer>();

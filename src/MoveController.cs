@@ -42,6 +42,13 @@ public class MoveController : MonoBehaviour {
         }
     }
 
+    // Only Update writes the run to the body, so a disabled controller stops it here.
+    void OnDisable() {
+        if (body) {
+            body.velocity = new Vector2(0f, body.velocity.y);
+        }
+    }
+
     public void MoveLeft() {
         moveDirection = -1;
         if (!IsAiming()) {

@@ -96,11 +96,16 @@ public class MatchTests : SceneTest
     {
         UserPlayer user = StartMatch(ModeGame.DeathMatch, 1, limit: 1);
         BotGraphMoveController bot = Bots.Single();
+        user.moveController.MoveRight();
+        Frames(3);
         bot.SetDamage(user, 1000, "telo", Vector2.zero, Vector2.zero);
         Assert.True(MatchScene.Manager.IsGameOver());
         Assert.True(Menu.gameOverMenu.gameObject.activeSelf && !Menu.panelPlay.activeSelf);
         Assert.Equal("YOU WIN", Menu.gameOverMenu.textResult.text);
         Assert.False(user.moveController.enabled);
+        float x = user.transform.position.x;
+        Seconds(1f);
+        Assert.Equal(x, user.transform.position.x, 3);
 
         user.SetDamage(bot, 1000, "telo", Vector2.zero, Vector2.zero);
         Seconds(4f);

@@ -123,6 +123,8 @@ public class NavigationTests : SceneTest
         Assert.Equal("jump", loaded["GP_2"].linkPoints.Single().nameMoveType);
         Assert.Equal(3, GraphManager.instance.points.Count);
         Assert.Equal(3, GraphManager.instance.GetPath(loaded["GP_1"], loaded["GP_3"]).Count);
+        GraphManager.instance.RefreshPoints();
+        Assert.Equal(3, GraphManager.instance.points.Count);
 
         using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, "Graph_Game.gd")))
             new BinaryFormatter().Serialize(file, new List<string> { "not a graph" });
@@ -197,11 +199,19 @@ public class NavigationTests : SceneTest
         BotGraphMoveController bot = All<BotGraphMoveController>().Single();
         var reached = new HashSet<GraphPoint>();
         bool wasHigh = false;
+        GraphPoint first = bot.pointEnd, step = bot.pointBegin, target = first;
         for (float t = 0; t < 40f; t += 1f / 60f)
         {
             EngineLoop.Step();
             user.transform.position = new Vector3(40, -50, 0);
             if (bot.moveController.GetIsGrounded() && Vector2.Distance(bot.transform.position, bot.pointEnd.transform.position) < 0.3f) reached.Add(bot.pointEnd);
+            // Until the bot is thrown off its path, each step goes to a point linked from where the
+            // bot stands, and a new target comes only once the last was reached (the countdown's
+            // pause leaves the first one unwalked).
+            if (t < 20f && bot.pointBegin != step) Assert.True(Linked(GraphManager.instance.GetNearPoint(bot.transform.position), bot.pointBegin), step.name + " -> " + bot.pointBegin.name);
+            if (t < 20f && bot.pointEnd != target && target != first) Assert.Contains(target, reached);
+            step = bot.pointBegin;
+            target = bot.pointEnd;
             wasHigh |= bot.moveController.GetIsGrounded() && bot.transform.position.y > 2.4f;
             if (t > 20f && t < 20.02f) bot.transform.position = new Vector3(0, 6, 0);
         }
@@ -226,9 +236,14 @@ public class NavigationTests : SceneTest
         user.transform.position = new Vector3(-6, 2.5f, 0);
         Frames(1);
         Assert.False(bot.CheckRaycastAiming360(out angle));
-        user.transform.position = new Vector3(6, 0, 0);
+        user.transform.position = new Vector3(4.75f, 0, 0);
         Frames(1);
         Assert.False(bot.CheckRaycastAiming360(out angle));
+        bot.transform.position = new Vector3(10, 0, 0);
+        user.transform.position = new Vector3(14, 0, 0);
+        Frames(1);
+        Assert.False(bot.CheckRaycastAiming360(out angle));
+        bot.transform.position = new Vector3(-6, 0, 0);
 
         bot.Unpause();
         void Keep(Vector3 offset, float seconds)
