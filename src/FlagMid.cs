@@ -11,6 +11,7 @@ public class FlagMid : MonoBehaviour
     public FlagTeam flagTeam;
 
     BasePlayer carrier;
+    int frameReturned = -1;
 
     void OnTriggerEnter2D(Collider2D other)
     {
@@ -33,7 +34,8 @@ public class FlagMid : MonoBehaviour
         else if (IsOnBase())
         {
             FlagMid enemyFlag = player.GetFlag();
-            if (enemyFlag)
+            // A flag that went home in this frame was not on base when this touch began.
+            if (enemyFlag && frameReturned != Time.frameCount)
             {
                 player.SetFlag(null);
                 enemyFlag.ReturnToBase();
@@ -68,6 +70,7 @@ public class FlagMid : MonoBehaviour
     public void ReturnToBase()
     {
         carrier = null;
+        frameReturned = Time.frameCount;
         transform.SetParent(flagTeam.transform, false);
         transform.localPosition = Vector3.zero;
         transform.localEulerAngles = Vector3.zero;

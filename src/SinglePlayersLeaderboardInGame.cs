@@ -21,7 +21,11 @@ public class SinglePlayersLeaderboardInGame : PlayersLeaderboardInGame
         // The end-game board skips the base Start, so it gets no delayed refresh and no manager
         // request. It fetches imageBkg and rtBkg itself and builds all rows at once.
         if (!isEndGameLeaderboard)
+        {
             base.Start();
+            // The title shows the mode's name from the start, not only after a fold.
+            SetVisibleCells(isShow);
+        }
 
         if (isEndGameLeaderboard)
         {

@@ -131,6 +131,11 @@ public class TeamLeaderboardScore : MonoBehaviour
     }
     public void Refresh()
     {
+        // The rows take their players' counts before they are sorted on them.
+        foreach (TextPlayerScore tps in cells)
+        {
+            tps.Refresh();
+        }
         cells.Sort();
         int c = 0;
         // Place is the 1-based rank of the local player's row after sorting. It stays 1 when the
@@ -140,7 +145,6 @@ public class TeamLeaderboardScore : MonoBehaviour
         int teamDeath = 0;
         foreach (TextPlayerScore tps in cells)
         {
-            tps.Refresh();
             tps.SetPosition(GetPositionFromIndex(c));
             c++;
             if (tps.GetPlayer() == UserPlayer.LocalPlayerInstance)

@@ -45,12 +45,15 @@ public class LeaderboardTests : SceneTest
     {
         UserPlayer user = StartMatch(ModeGame.DeathMatch, 3);
         BotGraphMoveController[] bots = PausedBots();
-        Kill(bots[0], user);
+        var board = (SinglePlayersLeaderboardInGame)Menu.playersLeaderboard;
+        Assert.Equal("YOUR PLACE:", board.textTitleTopName.text);
         Kill(bots[1], bots[2]);
+        Frames(1);
+        Assert.Equal(bots[2].playerName + " 1", Rows(board)[0]);
+        Kill(bots[0], user);
         Kill(bots[2], user);
         Frames(1);
 
-        var board = (SinglePlayersLeaderboardInGame)Menu.playersLeaderboard;
         List<string> rows = Rows(board);
         Assert.Equal(4, rows.Count);
         Assert.Equal(user.playerName + " 2", rows[0]);
@@ -87,9 +90,6 @@ public class LeaderboardTests : SceneTest
         string value1 = team1.ToTeamColorString(1), value2 = board.teamScores.First(t => t.GetTeamId() == 2).ToTeamColorString(0);
         Assert.Equal(board.teamScores[0] == team1 ? value1 + "/" + value2 : value2 + "/" + value1, board.textTitleTopValue.text);
         Assert.Equal("<color=#28E56Aff>1</color>", value1);
-        board.ClickShowHide();
-        board.ClickShowHide();
-        Seconds(0.5f);
         Assert.Equal("TEAMS KILLS:", board.textTitleTopName.text);
 
         TeamPlayersLeaderboardInGame teamBoard = TeamBoard();
@@ -111,6 +111,7 @@ public class LeaderboardTests : SceneTest
 
         SinglePlayersLeaderboardInGame endBoard = Menu.gameOverMenu.GetComponentInChildren<SinglePlayersLeaderboardInGame>();
         Assert.True(endBoard.isEndGameLeaderboard);
+        Assert.False(endBoard.textTitleTopName.gameObject.activeSelf);
         Assert.Equal(new[] { bots[1].playerName + " 2 1", user.playerName + " 1 1", bots[0].playerName + " 0 1" }, Rows(endBoard));
 
         GameObject go = MatchScene.Child(Menu.gameOverMenu.gameObject, "endList", 0, 0, true);
@@ -213,5 +214,20 @@ public class LeaderboardTests : SceneTest
         bot.Unpause();
         GraphPoint goal = bot.pointEnd;
         Assert.True(goal.transform.position.x == -10 || Vector2.Distance(goal.transform.position, new Vector2(10, 0)) <= 8);
+
+        // A carrier that brings its own dropped flag home far from its base does not also score.
+        bot.Pause();
+        user.transform.position = new Vector3(10, 0, 0);
+        bot.transform.position = new Vector3(-10, 0, 0);
+        Frames(2);
+        Assert.Same(ownFlag, bot.GetFlag());
+        bot.transform.position = new Vector3(0, 0, 0);
+        Frames(2);
+        Kill(bot, user);
+        user.transform.position = new Vector3(0, 0, 0);
+        Frames(2);
+        Assert.True(ownFlag.IsOnBase());
+        Assert.Same(enemyFlag, user.GetFlag());
+        Assert.Equal(1, MatchScene.Manager.GetTeamValue1());
     }
 }
