@@ -9,6 +9,9 @@ public class MultiplayerLauncher : Photon.PunBehaviour
     public string gameVersion = "1";
     public string playerName = "Player";
 
+    // A create or join request that waits for the connection.
+    System.Func<bool> request;
+
     void Start()
     {
         Connect();
@@ -18,22 +21,42 @@ public class MultiplayerLauncher : Photon.PunBehaviour
     {
         if (string.IsNullOrEmpty(PhotonNetwork.playerName))
             PhotonNetwork.playerName = playerName;
+        // The tutorial and the offline match leave Photon offline; the lobbies are online.
+        PhotonNetwork.offlineMode = false;
         if (!PhotonNetwork.connected)
             PhotonNetwork.ConnectUsingSettings(gameVersion);
     }
 
     public void CreateLobby(string nameLobby, int maxPlayers)
     {
-        Connect();
         RoomOptions options = new RoomOptions();
         options.MaxPlayers = (byte)maxPlayers;
-        PhotonNetwork.CreateRoom(nameLobby, options, TypedLobby.Default);
+        Send(() => PhotonNetwork.CreateRoom(nameLobby, options, TypedLobby.Default));
     }
 
     public void JoinToLobby(string nameLobby)
     {
+        Send(() => PhotonNetwork.JoinRoom(nameLobby));
+    }
+
+    /// <summary>
+    /// While Photon is not yet connected the request waits for the connection.
+    /// </summary>
+    void Send(System.Func<bool> value)
+    {
         Connect();
-        PhotonNetwork.JoinRoom(nameLobby);
+        request = value;
+        if (PhotonNetwork.connected)
+            SendRequest();
+    }
+
+    void SendRequest()
+    {
+        System.Func<bool> value = request;
+        request = null;
+        // A request that Photon refuses outright gets no answer, so the menus' buttons come back here.
+        if (value != null && !value())
+            RefreshMenus();
     }
 
     public void LeaveFromLobby()
@@ -48,6 +71,11 @@ public class MultiplayerLauncher : Photon.PunBehaviour
     }
 
     #region Photon
+    public override void OnConnectedToMaster()
+    {
+        SendRequest();
+    }
+
     public override void OnJoinedRoom()
     {
         RefreshMenus();

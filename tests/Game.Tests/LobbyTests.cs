@@ -102,6 +102,8 @@ public class LobbyTests : SceneTest
     [Fact]
     public void PlayerListAndCountFollowPlayersWhoJoinOrLeave()
     {
+        // After the tutorial or an offline match Photon is still offline.
+        PhotonNetwork.offlineMode = true;
         Build();
         connect.gameObject.SetActive(false);
         connect.gameObject.SetActive(true);
@@ -145,5 +147,14 @@ public class LobbyTests : SceneTest
         Assert.True(baseMenu.mainMenu.activeSelf);
         Assert.Contains("ConnectMenu_Cancel", log.ToString());
         Assert.Same(AnalyticsManager.instance, Analytics.MonoSingleton<AnalyticsManager>.Instance);
+
+        create.inputFieldName.text = "arena";
+        create.CreateLobby();
+        Frames(2);
+        Assert.Equal("arena", PhotonNetwork.room.Name);
+        Assert.True(Shows(create.buttonLeave) && !create.imageLoader.gameObject.activeSelf);
+        join.inputFieldName.text = "open";
+        join.ClickJoinToLobby();
+        Assert.True(Shows(join.buttonLeave) && !join.imageLoader.gameObject.activeSelf);
     }
 }
