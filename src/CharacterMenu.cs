@@ -14,7 +14,7 @@ public class CharacterMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens one random closed skin of the current page's part.
+    /// Opens one random closed skin of the current page's part, and the manager saves it.
     /// </summary>
     public void UnlockRandomCell()
     {
@@ -25,6 +25,9 @@ public class CharacterMenu : MonoBehaviour
                 closed.Add(info);
         }
         if (closed.Count > 0)
+        {
             closed[Random.Range(0, closed.Count)].isOpen = true;
+            SkinsCharacterManager.instance.Save();
+        }
     }
 }

@@ -36,12 +36,21 @@ public static class Program
         EngineLoop.Step();
         Console.WriteLine();
         Console.WriteLine("Match time " + MatchScene.PlayMenu.textTimer.text + (over ? ", game over: " + MatchScene.Menu.gameOverMenu.textResult.text : ", time limit reached"));
-        var rows = new List<TextPlayerScore>(UnityEngine.Object.FindObjectsOfType<TextPlayerScore>());
-        rows.RemoveAll(r => !(r is TextPlayerScoreEnd) == over);
-        rows.Sort((a, b) => b.GetComponent<RectTransform>().anchoredPosition.y.CompareTo(a.GetComponent<RectTransform>().anchoredPosition.y));
+        // The board as it stands: its team blocks top first (one unnamed block in death match), each
+        // with its rows in their order.
+        var board = over ? MatchScene.Menu.gameOverMenu.GetComponentInChildren<SinglePlayersLeaderboardInGame>() : (SinglePlayersLeaderboardInGame)MatchScene.Menu.playersLeaderboard;
         Console.WriteLine(over ? "Final leaderboard (kills, deaths):" : "Leaderboard (kills):");
-        foreach (TextPlayerScore row in rows)
-            Console.WriteLine("  " + row.textName.text.PadRight(10) + row.textValue.text.PadLeft(4) + (row is TextPlayerScoreEnd end ? end.textValueDeath.text.PadLeft(4) : ""));
+        foreach (TeamLeaderboardScore team in board.teamScores)
+        {
+            string indent = "  ";
+            if (mode != ModeGame.DeathMatch)
+            {
+                Console.WriteLine(indent + team.textTeamName.text + " (kills " + (over ? team.textTeamKillsEnd.text + ", deaths " + team.textTeamDeathsEnd.text : team.textTeamKills.text) + ")");
+                indent += "  ";
+            }
+            foreach (TextPlayerScore row in team.cells)
+                Console.WriteLine(indent + row.textName.text.PadRight(10) + row.textValue.text.PadLeft(4) + (row is TextPlayerScoreEnd end ? end.textValueDeath.text.PadLeft(4) : ""));
+        }
         return over ? 0 : 1;
     }
 }

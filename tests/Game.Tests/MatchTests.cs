@@ -187,8 +187,34 @@ public class MatchTests : SceneTest
     }
 
     [Fact]
-    public void TheExampleRunsAMatchToItsEnd()
+    public void TheExampleRunsAMatchToItsEndAndPrintsEachTeamWithItsRows()
     {
-        Assert.Equal(0, Program.Main(new[] { "DeathMatch", "2", "300" }));
+        var output = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "TeamDeathMatch", "3", "300" }));
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+
+        // Each block's header holds the totals of the rows under it, whose players are its team,
+        // most kills first.
+        string[] lines = output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+        string[] board = lines.SkipWhile(l => !l.StartsWith("Final leaderboard")).Skip(1).ToArray();
+        string[] headers = board.Where(l => l.StartsWith("  TEAM ")).ToArray();
+        Assert.Equal(2, headers.Length);
+        foreach (string header in headers)
+        {
+            int team = int.Parse(header.Split(' ')[3]);
+            string[][] rows = board.SkipWhile(l => l != header).Skip(1).TakeWhile(l => l.StartsWith("    ")).Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)).ToArray();
+            Assert.Equal(MatchScene.Manager.players.Count(p => p.teamId == team), rows.Length);
+            Assert.All(rows, r => Assert.Equal(team, MatchScene.Manager.players.Single(p => p.playerName == r[0]).teamId));
+            Assert.Equal(rows.Select(r => int.Parse(r[1])).OrderByDescending(k => k), rows.Select(r => int.Parse(r[1])));
+            Assert.EndsWith("(kills " + rows.Sum(r => int.Parse(r[1])) + ", deaths " + rows.Sum(r => int.Parse(r[2])) + ")", header.TrimEnd());
+        }
     }
 }

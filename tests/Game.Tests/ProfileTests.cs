@@ -73,14 +73,20 @@ public class ProfileTests : SceneTest
     public void RandomUnlockPricesByOpenedPartsColoursByCoinsAndOpensOnePart()
     {
         PlayerManager pm = Profile(coins: 150);
-        SkinsCharacterManager skins = MatchScene.Root("SkinsCharacterManager").AddComponent<SkinsCharacterManager>();
-        skins.skins = new[]
+        // The catalogue as the scene gives it, on every start.
+        SkinsCharacterManager Skins()
         {
-            new SkinCharacterInfo { name = "h1", type = SkinCharacterPartType.Head, isOpen = true },
-            new SkinCharacterInfo { name = "h2", type = SkinCharacterPartType.Head },
-            new SkinCharacterInfo { name = "h3", type = SkinCharacterPartType.Head },
-            new SkinCharacterInfo { name = "b1", type = SkinCharacterPartType.Body, isOpen = true },
-        };
+            SkinsCharacterManager manager = MatchScene.Root("SkinsCharacterManager").AddComponent<SkinsCharacterManager>();
+            manager.skins = new[]
+            {
+                new SkinCharacterInfo { name = "h1", type = SkinCharacterPartType.Head, isOpen = true },
+                new SkinCharacterInfo { name = "h2", type = SkinCharacterPartType.Head },
+                new SkinCharacterInfo { name = "h3", type = SkinCharacterPartType.Head },
+                new SkinCharacterInfo { name = "b1", type = SkinCharacterPartType.Body, isOpen = true },
+            };
+            return manager;
+        }
+        SkinsCharacterManager skins = Skins();
         GameObject menuGo = MatchScene.Root("CharacterMenu");
         CharacterMenu menu = menuGo.AddComponent<CharacterMenu>();
         GameObject go = MatchScene.Child(menuGo, "button", 0, 0, true);
@@ -100,6 +106,10 @@ public class ProfileTests : SceneTest
         button.Click();
         Assert.Equal(2, skins.GetCountPartsOpened(SkinCharacterPartType.Head));
         Assert.Equal(50, pm.data.coins);
+        Object.DestroyImmediate(skins.gameObject);
+        skins = Skins();
+        MatchScene.Activate();
+        Assert.Equal(2, skins.GetCountPartsOpened(SkinCharacterPartType.Head));
         Assert.Equal(Color.gray, image.color);
         button.Click();
         Assert.Equal(50, pm.data.coins);
@@ -110,6 +120,12 @@ public class ProfileTests : SceneTest
         button.Refresh();
         Assert.Equal(Color.gray, image.color);
         Assert.True(button.textAllUnlocked.gameObject.activeSelf && !button.textPrice.gameObject.activeSelf);
+
+        System.IO.File.WriteAllText(Application.persistentDataPath + "/SkinsCharacterData.gd", "{ broken");
+        Object.DestroyImmediate(skins.gameObject);
+        skins = Skins();
+        MatchScene.Activate();
+        Assert.Equal(1, skins.GetCountPartsOpened(SkinCharacterPartType.Head));
     }
 
     [Fact]
