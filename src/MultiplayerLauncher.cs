@@ -54,7 +54,8 @@ public class MultiplayerLauncher : Photon.PunBehaviour
     {
         System.Func<bool> value = request;
         request = null;
-        // A request that Photon refuses outright gets no answer, so the menus' buttons come back here.
+        // A request that Photon refuses outright gets no answer, so the menus' buttons come back
+        // here.
         if (value != null && !value())
             RefreshMenus();
     }

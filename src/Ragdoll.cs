@@ -87,7 +87,8 @@ public class Ragdoll : MonoBehaviour {
         }
 
         if (weaponSpawner) {
-            // The holder turns within the body, which faces left by mirroring: there the angle is mirrored too.
+            // The holder turns within the body, which faces left by mirroring: there the angle is
+            // mirrored too.
             float angle = isAiming ? aimingAngle : (isRight ? 0f : 180f);
             weaponSpawner.localRotation = Quaternion.Euler(0f, 0f, isRight ? angle : 180f - angle);
         }
