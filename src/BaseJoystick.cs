@@ -70,6 +70,8 @@ public class BaseJoystick : MonoBehaviour
 
     public void OnPointerDown(PointerEventData data)
     {
+        // Each touch starts from the centre, so a tap without a drag ends with zero.
+        lastCenterPosition = Vector2.zero;
         TouchBegan(data);
     }
 

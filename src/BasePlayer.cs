@@ -168,8 +168,9 @@ public class BasePlayer : Photon.PunBehaviour, IPunObservable {
         if (stream.isWriting) {
             stream.SendNext(moveController.isSitDown);
             stream.SendNext(moveController.isTurnRight);
-            stream.SendNext(ragdoll.aimingAngle);
-            stream.SendNext(ragdoll.isAiming);
+            // A dead player has no ragdoll until it respawns, so it sends a level, lowered aim.
+            stream.SendNext(ragdoll ? ragdoll.aimingAngle : 0f);
+            stream.SendNext(ragdoll && ragdoll.isAiming);
         }
         else {
             if (moveController) {
@@ -229,6 +230,7 @@ public class BasePlayer : Photon.PunBehaviour, IPunObservable {
                 ragdoll.animator.ResetTrigger("stay");
                 ragdoll.animator.ResetTrigger("JumpBegin");
                 ragdoll.animator.ResetTrigger("JumpEnd");
+                ragdoll.animator.ResetTrigger("SitDown");
 
                 switch (currentRagdollState) {
                     case RagdollState.Stay:
@@ -343,7 +345,8 @@ public class BasePlayer : Photon.PunBehaviour, IPunObservable {
                 spriteInfoFromPlayer = fromP.ragdoll.weapon.GetInfo().iconSpriteMini;
             }
             if (MenuInGame.instance) {
-                MenuInGame.instance.panelKilledInfo.AddedTextKilled(fromP.playerName, playerName, spriteInfoFromPlayer);
+                // A killer who has left the room is shown as "Unknown", as the flag feed does.
+                MenuInGame.instance.panelKilledInfo.AddedTextKilled(fromP ? fromP.playerName : "Unknown", playerName, spriteInfoFromPlayer);
             }
         }
     }

@@ -120,7 +120,8 @@ public class BaseWeapon : MonoBehaviour {
 			if (aimingSegment && aimingSegment.gameObject.activeSelf && !aimingSegment.GetIsTrueAiming()) { return; }
 
 			Vector3 curAngle = spawnerBullet.eulerAngles;
-			curAngle.z += Random.Range(-info.spreadAngle, info.spreadAngle);
+			// The accuracy upgrade narrows the spread: 25 percent gives three quarters of it.
+			curAngle.z += Random.Range(-info.spreadAngle * koefAccuracy, info.spreadAngle * koefAccuracy);
 
 			BaseBullet curBullet = AddedBullet(curAngle, info.damage * koefBulletDamage, info.bulletSpeed * koefBulletSpeed);
 

@@ -45,6 +45,7 @@ public class BotGraphMoveController : BasePlayer
     private float minDelayToAction = 0.1f;
     private float maxDelayToAction = 0.5f;
     private TypeMove lastTypeMove = null;
+    private Coroutine coroutineAiming;
 
     public override void Start()
     {
@@ -115,7 +116,7 @@ public class BotGraphMoveController : BasePlayer
         if (needJump)
         {
             ChooseJump();
-            if (Mathf.Abs(yPositionForMove) < 0.1f)
+            if (Mathf.Abs(typeMove.moveY) < 0.1f)
             {
                 ChooseDirection();
             }
@@ -165,8 +166,11 @@ public class BotGraphMoveController : BasePlayer
             {
                 aimingAngle = aa;
                 StartShootWithDelay(delay);
-                StopCoroutine(nameof(ToAimingAngle));
-                StartCoroutine(ToAimingAngle(delay, aimingAngle));
+                if (coroutineAiming != null)
+                {
+                    StopCoroutine(coroutineAiming);
+                }
+                coroutineAiming = StartCoroutine(ToAimingAngle(delay, aimingAngle));
             }
             else
             {
@@ -476,6 +480,8 @@ public class BotGraphMoveController : BasePlayer
     {
         isPause = false;
         isBusy = false;
+        // The interrupted step was not reached, so the path is planned again from where the bot is.
+        pointEnd = null;
         IdentifyNextAction();
     }
 

@@ -120,7 +120,7 @@ public class GraphCanvas : MonoBehaviour {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new GraphSaveBinder();
             //Create an open the file
-            FileStream file = File.Open(GetSavedFilename(), FileMode.Open);
+            using FileStream file = File.Open(GetSavedFilename(), FileMode.Open);
             //Deserialize the file to a SaveData object
             List<GraphSaveData> list = (List<GraphSaveData>)bf.Deserialize(file);
             //Close the file

@@ -52,6 +52,8 @@ public class PanelKilledInfo : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+#if UNITY_EDITOR
+        // Test entries for the editor only; a built game takes no such keys.
         if (Input.GetKeyDown(KeyCode.Z))
         {
             AddedTextKilled("test test test " + UnityEngine.Random.Range(0, 1000), "awdasegh", null);
@@ -60,6 +62,7 @@ public class PanelKilledInfo : MonoBehaviour
         {
             AddedTextFlag(null, "CAPTURE FLAG");
         }
+#endif
 
         // Slots are rebuilt every frame from list order, so removing an entry lets the entries
         // below slide up.

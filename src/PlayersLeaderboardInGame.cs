@@ -15,6 +15,7 @@ public class PlayersLeaderboardInGame : MonoBehaviour
     protected bool isShow = true;
     protected float heightShow = 50;
     protected float heightHide = 50;
+    private Coroutine coroutineResize;
 
     // Start is called before the first frame update
     public virtual void Start()
@@ -53,17 +54,20 @@ public class PlayersLeaderboardInGame : MonoBehaviour
     public void SetAnimatedShowHide(bool value, bool needAnimated = true)
     {
         isShow = value;
-        StopCoroutine("RectTranformTo");
+        if (coroutineResize != null)
+        {
+            StopCoroutine(coroutineResize);
+        }
         if (needAnimated)
         {
             if (isShow)
             {
-                StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightShow)));
+                coroutineResize = StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightShow)));
             }
             else
             {
                 SetVisibleCells(false);
-                StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightHide)));
+                coroutineResize = StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightHide)));
             }
         }
         else

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -255,7 +256,8 @@ public class WeaponsManager : MonoBehaviour {
                 }
             }
         }
-        list.Sort((WeaponSkinInfo a, WeaponSkinInfo b) => { return 1 - 2 * UnityEngine.Random.Range(0, 2); });
+        // Each skin draws one random key, so the shuffle's order stays consistent while it sorts.
+        list = list.OrderBy((WeaponSkinInfo a) => UnityEngine.Random.Range(0f, 1f)).ToList();
         while (list.Count > count)
         {
             list.RemoveAt(UnityEngine.Random.Range(0, list.Count));

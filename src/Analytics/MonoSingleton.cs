@@ -25,6 +25,11 @@ namespace Analytics
                 if (s_Instance == null)
                 {
                     s_Instance = FindObjectOfType(typeof(T)) as T;
+                    // One found in the scene survives scene loads too, as a created one does.
+                    if (s_Instance != null)
+                    {
+                        DontDestroyOnLoad(s_Instance.gameObject);
+                    }
 
                     //自动创建一个GameObject对象，然后挂载脚本
                     if (s_Instance == null)

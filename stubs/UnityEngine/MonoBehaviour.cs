@@ -17,29 +17,11 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine, IteratorName(routine));
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = World.FindMethod(GetType(), methodName, 0);
-            return World.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
-        }
-
-        /// <summary>Stops this behaviour's coroutines of that method, however they were started.</summary>
-        public void StopCoroutine(string methodName) => World.coroutines.ForEach(c => { if (c.owner == (object)this && c.methodName == methodName) c.stopped = true; });
-
-        public void StopCoroutine(IEnumerator routine) => World.coroutines.ForEach(c => { if (c.routine == routine) c.stopped = true; });
+        public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
 
         public void StopAllCoroutines() => World.coroutines.ForEach(c => { if (c.owner == (object)this) c.stopped = true; });
-
-        static string IteratorName(IEnumerator routine)
-        {
-            string n = routine.GetType().Name;
-            int a = n.IndexOf('<'), b = n.IndexOf('>');
-            return a >= 0 && b > a ? n.Substring(a + 1, b - a - 1) : n;
-        }
     }
 
     public class YieldInstruction { }
@@ -54,7 +36,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool stopped, done;
         internal float resumeAt;
         internal Coroutine waitFor;
@@ -203,9 +184,9 @@ namespace UnityEngine
         #endregion
 
         #region Coroutines
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine, methodName = name };
+            var c = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(c);
             Advance(c);
             return c;

@@ -68,6 +68,7 @@ public class MatchTests : SceneTest
         Assert.Equal(1, user.countKills);
         Assert.Equal(1, MatchScene.Manager.GetTeamValue1());
         Assert.Null(body.transform.parent);
+        bot.OnPhotonSerializeView(new PhotonStream(true), new PhotonMessageInfo());
         TextKilledInfo line = All<TextKilledInfo>().Single();
         Assert.Equal((user.playerName, "icon_Pistol1", bot.playerName), (line.textLeft.text, line.imageIcon.sprite.name, line.textRight.text));
         Seconds(3.1f);

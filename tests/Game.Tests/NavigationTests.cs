@@ -199,17 +199,16 @@ public class NavigationTests : SceneTest
         BotGraphMoveController bot = All<BotGraphMoveController>().Single();
         var reached = new HashSet<GraphPoint>();
         bool wasHigh = false;
-        GraphPoint first = bot.pointEnd, step = bot.pointBegin, target = first;
+        GraphPoint step = bot.pointBegin, target = bot.pointEnd;
         for (float t = 0; t < 40f; t += 1f / 60f)
         {
             EngineLoop.Step();
             user.transform.position = new Vector3(40, -50, 0);
             if (bot.moveController.GetIsGrounded() && Vector2.Distance(bot.transform.position, bot.pointEnd.transform.position) < 0.3f) reached.Add(bot.pointEnd);
             // Until the bot is thrown off its path, each step goes to a point linked from where the
-            // bot stands, and a new target comes only once the last was reached (the countdown's
-            // pause leaves the first one unwalked).
+            // bot stands, and a new target comes only once the last was reached.
             if (t < 20f && bot.pointBegin != step) Assert.True(Linked(GraphManager.instance.GetNearPoint(bot.transform.position), bot.pointBegin), step.name + " -> " + bot.pointBegin.name);
-            if (t < 20f && bot.pointEnd != target && target != first) Assert.Contains(target, reached);
+            if (t < 20f && bot.pointEnd != target) Assert.Contains(target, reached);
             step = bot.pointBegin;
             target = bot.pointEnd;
             wasHigh |= bot.moveController.GetIsGrounded() && bot.transform.position.y > 2.4f;

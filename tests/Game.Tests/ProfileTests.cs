@@ -230,6 +230,9 @@ public class ProfileTests : SceneTest
         Assert.Equal(1, menu.closed);
 
         Assert.Same(found, FoundSingleton.Instance);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+        Frames(1);
+        Assert.Same(found, FoundSingleton.Instance);
         MadeSingleton made = MadeSingleton.Instance;
         Assert.Equal("MadeSingleton", made.name);
         Object.DestroyImmediate(made.gameObject);

@@ -157,6 +157,7 @@ public class WeaponsTests : SceneTest
         {
             new UpgradeInfo { upgradeType = UpgradeType.Pistol, paramType = UpgradeParamType.IncreaseReloadSpeed, values = new[] { 0f, 20f }, currentLevel = 1 },
             new UpgradeInfo { upgradeType = UpgradeType.Pistol, paramType = UpgradeParamType.IncreaseSizeClip, values = new[] { 0f, 30f }, currentLevel = 1 },
+            new UpgradeInfo { upgradeType = UpgradeType.Pistol, paramType = UpgradeParamType.IncreaseAccuracy, values = new[] { 0f, 75f }, currentLevel = 1 },
         };
         user.ragdoll.AddedDefaultWeapon();
         Frames(1);
@@ -169,6 +170,11 @@ public class WeaponsTests : SceneTest
         Assert.Equal("0/∞", Ammo);
         Seconds(0.1f);
         Assert.Equal("9/∞", Ammo);
+
+        user.moveController.ShootStart();
+        List<BaseBullet> aimed = Fired(2f);
+        Assert.NotEmpty(aimed);
+        Assert.All(aimed, b => Assert.True(b.transform.eulerAngles.z <= 0.51f || b.transform.eulerAngles.z >= 359.49f));
     }
 
     [Fact]
@@ -229,5 +235,8 @@ public class WeaponsTests : SceneTest
         WeaponsManager fresh = Reload();
         Assert.False(fresh.skins[0].parts[1].skins[0].isOpen);
         Assert.True(fresh.skins[0].parts[0].skins[0].isSelected);
+
+        fresh.skins[2].parts[1].skins = Enumerable.Range(0, 30).Select(i => new WeaponSkinInfo { name = "s" + i }).ToArray();
+        for (int i = 0; i < 300; i++) Assert.Equal(3, fresh.GetRandomSkins(3).Distinct().Count());
     }
 }
