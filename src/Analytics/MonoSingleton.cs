@@ -25,20 +25,15 @@ namespace Analytics
                 if (s_Instance == null)
                 {
                     s_Instance = FindObjectOfType(typeof(T)) as T;
-                    // One found in the scene survives scene loads too, as a created one does.
-                    if (s_Instance != null)
-                    {
-                        DontDestroyOnLoad(s_Instance.gameObject);
-                    }
 
                     //自动创建一个GameObject对象，然后挂载脚本
                     if (s_Instance == null)
                     {
                         GameObject go = new GameObject(typeof(T).Name);
-                        // The created object survives scene loads.
-                        DontDestroyOnLoad(go);
                         s_Instance = go.AddComponent(typeof(T)) as T;
                     }
+                    // Found in the scene or created, the instance survives scene loads.
+                    DontDestroyOnLoad(s_Instance.gameObject);
                 }
 
                 return s_Instance;
