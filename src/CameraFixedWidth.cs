@@ -14,7 +14,7 @@ public class CameraFixedWidth : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         Camera cam = GetComponent<Camera>();
-        float koef = (float) Screen.width / (float) Screen.height;
+        float koef = (float) Screen.width / Screen.height;
         cam.orthographicSize = Mathf.Abs(anchorTr.position.x) / koef;
 
         // Puts the bottom edge of the view at the anchor's y.

@@ -26,7 +26,7 @@ public class CameraMainMenu : MonoBehaviour {
     void Awake()
     {
         cam = GetComponent<Camera>();
-        float koef = (float) Screen.width / (float) Screen.height;
+        float koef = (float) Screen.width / Screen.height;
         // The visible width is 2 * size * aspect, so this makes it equal to the gap between the
         // borders. Example: borders 10 apart at aspect 1.778 give a size of about 2.81.
         mainOrthoSize = Mathf.Abs(rightBorder.position.x - leftBorder.position.x) / koef / 2;
@@ -55,7 +55,7 @@ public class CameraMainMenu : MonoBehaviour {
 
     Vector3 GetCameraPositionFromRT (float orthoSize, RectTransform rt)
     {
-        float koef = (float) Screen.width / (float) Screen.height;
+        float koef = (float) Screen.width / Screen.height;
         float width = 2f * orthoSize * koef;
         float height = 2f * orthoSize;
         float perX = rt.transform.position.x / Screen.width;
@@ -91,7 +91,7 @@ public class CameraMainMenu : MonoBehaviour {
     /// </summary>
     Vector3 CalculateAnchorPositionForShop(float orthoSize, Vector2 viewportPos)
     {
-        float koef = (float) Screen.width / (float) Screen.height;
+        float koef = (float) Screen.width / Screen.height;
         float width = orthoSize * koef * 2f;
         float height = orthoSize * 2f;
 

@@ -31,7 +31,7 @@ public class SmartCamera : MonoBehaviour {
         cam = GetComponent<Camera>();
         // Captured before any transition, so ToPlay can return the anchor here.
         beginAnchorPosition = anchor.position;
-        koef = (float)Screen.width / (float)Screen.height;
+        koef = (float)Screen.width / Screen.height;
         // Same fit as CameraFixedWidth: half the view width equals the anchor's x distance from 0.
         playOrthoSize = Mathf.Abs(anchor.position.x) / koef;
         cam.orthographicSize = playOrthoSize;
@@ -62,7 +62,7 @@ public class SmartCamera : MonoBehaviour {
     /// </summary>
     private void GoToAnchor()
     {
-        float koef = (float) Screen.width / (float) Screen.height;
+        float koef = (float) Screen.width / Screen.height;
         float x = anchor.localPosition.x + cam.orthographicSize * koef;
         float y = anchor.localPosition.y + cam.orthographicSize;
         float z = cam.transform.position.z;
