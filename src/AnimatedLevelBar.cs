@@ -82,7 +82,6 @@ public class AnimatedLevelBar : MonoBehaviour
     void SetValue(float value)
     {
         currentValue = value;
-        int xp = (int)currentValue;
 
         textXp.text = "" + (int)currentValue + "/" + xpForNextLevel;
 

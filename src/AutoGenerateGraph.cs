@@ -76,7 +76,7 @@ public class AutoGenerateGraph: MonoBehaviour
 				// Platforms narrower than 1 get one point at the top centre.
 				if (size.x < 1)
 				{
-					GraphPoint graphPoint=CreateGraphPoint(groundPlatform.transform.position+new Vector3(0, Mathf.Abs(size.y)/2,0));
+					CreateGraphPoint(groundPlatform.transform.position+new Vector3(0, Mathf.Abs(size.y)/2,0));
 				}
 				else
 				{
@@ -93,7 +93,7 @@ public class AutoGenerateGraph: MonoBehaviour
 						stepSize = (right-left)/numberCount;
 						for (int index = 0; index <= numberCount; index++)
 						{
-							GraphPoint graphPoint=CreateGraphPoint(groundPlatform.transform.position+new Vector3(left+index*stepSize, height,0));
+							CreateGraphPoint(groundPlatform.transform.position+new Vector3(left+index*stepSize, height,0));
 						}
 					}
 					else
@@ -151,8 +151,7 @@ public class AutoGenerateGraph: MonoBehaviour
 		
 		if (Vector2.Distance(p1.transform.position, p2.transform.position) < 0.5f)
 		{
-			GraphPrefabs graphPrefabs = GetComponent<GraphPrefabs>();
-			GraphPoint graphPoint=CreateGraphPoint((p1.transform.position+p2.transform.position)/2);
+			CreateGraphPoint((p1.transform.position+p2.transform.position)/2);
 			DestroyImmediate(p1.gameObject);
 			DestroyImmediate(p2.gameObject);
 		}
@@ -224,7 +223,6 @@ public class AutoGenerateGraph: MonoBehaviour
 	
 	private void UnionContactPoints()
 	{
-		GraphPrefabs graphPrefabs = GetComponent<GraphPrefabs>();
 		GraphPoint[] graphPoints=FindObjectsOfType<GraphPoint>();
 		foreach (GraphPoint graph1 in graphPoints)
 		{
@@ -240,7 +238,7 @@ public class AutoGenerateGraph: MonoBehaviour
 						Vector3 posOfMiddle=(graph1.transform.position+graph2.transform.position) / 2 ;
 						DestroyImmediate(graph1.gameObject);
 						DestroyImmediate(graph2.gameObject);
-						GraphPoint graphPoint=CreateGraphPoint(posOfMiddle);
+						CreateGraphPoint(posOfMiddle);
 						UnionContactPoints();
 						return;
 					}

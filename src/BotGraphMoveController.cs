@@ -436,13 +436,12 @@ public class BotGraphMoveController : BasePlayer
         isBusy = false;
     }
 
-    IEnumerator ToAimingAngle(float duration, float angle)
+    IEnumerator ToAimingAngle(float duration, float toAngle)
     {
         if (ragdoll)
         {
             float currentTime = 0;
             float fromAngle = ragdoll.aimingAngle;
-            float toAngle = angle;
 
             // Takes the shorter way around. For example, from 350 to 10 the start becomes -10,
             // giving a 20 degree turn instead of 340.

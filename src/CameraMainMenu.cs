@@ -95,7 +95,6 @@ public class CameraMainMenu : MonoBehaviour {
         float width = orthoSize * koef * 2f;
         float height = orthoSize * 2f;
 
-        Vector3 returnedValue = new Vector3(playerWorldPosition.position.x - (viewportPos.x - 0.5f) * width, playerWorldPosition.position.y - (viewportPos.y - 0.5f) * height, cam.transform.position.z);
-        return returnedValue;
+        return new Vector3(playerWorldPosition.position.x - (viewportPos.x - 0.5f) * width, playerWorldPosition.position.y - (viewportPos.y - 0.5f) * height, cam.transform.position.z);
     }
 }

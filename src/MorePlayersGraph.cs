@@ -34,7 +34,7 @@ public class MorePlayersGraph : MonoBehaviour {
 
     public void StartMove() {
         for(int i = 0; i < countPlayers; i++) {
-            PlayerGraph player = Instantiate(prefabPlayerGraph, transform);
+            Instantiate(prefabPlayerGraph, transform);
         }
     }
 

@@ -67,13 +67,11 @@ public class PanelKilledInfo : MonoBehaviour
         // Slots are rebuilt every frame from list order, so removing an entry lets the entries
         // below slide up.
         float posY = 0;
-        int c = 0;
         foreach (RectTransform rt in list)
         {
             // At 300 units per second, an entry 30 units from its slot settles in 0.1 s.
             rt.anchoredPosition = Vector2.MoveTowards(rt.anchoredPosition, new Vector2(0, posY), 300 *  Time.deltaTime);
             posY -= rt.sizeDelta.y;
-            c++;
         }
         lastY = posY;
     }

@@ -15,7 +15,6 @@ public class TextKilledInfo : MonoBehaviour
 
     public void SetText(string strBegin, string strEnd, Sprite iconGun)
     {
-        float sizeBetween = 20;
         textLeft.text = strBegin;
         textRight.text = strEnd;
         // Without an icon, the sprite already on the image stays.
@@ -23,7 +22,6 @@ public class TextKilledInfo : MonoBehaviour
         {
             imageIcon.sprite = iconGun;
         }
-        float offsetX = 0;
         // Shifts all three parts by half the width difference. Left text 120 wide and right 80
         // wide moves everything 20 right. The shift adds to current positions, so repeated calls
         // accumulate.
