@@ -45,9 +45,9 @@ public class AnimatedLevelBar : MonoBehaviour
         }
     }
 
-    public void GoWithDelay(float durationHide, float durationCounter, float value, string fformat, string pprefix, string ppostfix)
+    public void GoWithDelay(float durationHide, float durationCounter, float value, string format, string prefix, string postfix)
     {
-		counterEarnedXP.GoWithDelay(durationHide, durationCounter, value, fformat, pprefix, ppostfix);
+		counterEarnedXP.GoWithDelay(durationHide, durationCounter, value, format, prefix, postfix);
 
         currentLevel = PlayerManager.instance.data.level;
         xpForNextLevel = PlayerManager.instance.data.GetCountXpOnLevel(currentLevel);

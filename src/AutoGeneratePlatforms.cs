@@ -66,7 +66,7 @@ public class AutoGeneratePlatforms : MonoBehaviour
         platformPrefabs = GetComponent<PlatformPrefabs>();
         // Only the platforms' direct children are visited; new blocks are parented to a platform,
         // not to the parent transform.
-        foreach (Transform transformFlatform in platformPrefabs.parentForPlatforms)
+        foreach (Transform transformPlatform in platformPrefabs.parentForPlatforms)
         {
             // Roughly half of the platforms get a vertical block.
             int isNeedGenerateVertical = Random.Range(0, 2);
@@ -76,9 +76,9 @@ public class AutoGeneratePlatforms : MonoBehaviour
             }
             int isSetLeft = Random.Range(0, 2);
             int isSetTop = Random.Range(0, 2);
-            SpriteRenderer parentPart = transformFlatform.GetComponent<SpriteRenderer>();
+            SpriteRenderer parentPart = transformPlatform.GetComponent<SpriteRenderer>();
             SpriteRenderer platform =
-                Instantiate(platformPrefabs.prefabPlatform, transformFlatform.transform);
+                Instantiate(platformPrefabs.prefabPlatform, transformPlatform.transform);
             // Drawn over the platform, which keeps the default sorting order.
             platform.sortingOrder = 1;
             float width = Random.Range(0.8f, 1.5f);

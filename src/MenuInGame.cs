@@ -35,7 +35,7 @@ public class MenuInGame : MonoBehaviour
     [Header("PreGame")]
     public Text textStartTimer;
     public Text textTypeEndGame;
-    int counSecondsBeforeStart = 3;
+    int countSecondsBeforeStart = 3;
 
     private void Awake()
     {
@@ -73,9 +73,9 @@ public class MenuInGame : MonoBehaviour
     /// </summary>
     void RefreshStartTimer()
     {
-        textStartTimer.text = "START IN " + counSecondsBeforeStart;
-        counSecondsBeforeStart--;
-        if (counSecondsBeforeStart >= 0)
+        textStartTimer.text = "START IN " + countSecondsBeforeStart;
+        countSecondsBeforeStart--;
+        if (countSecondsBeforeStart >= 0)
         {
             Invoke("RefreshStartTimer", 1);
         }

@@ -62,12 +62,12 @@ public class PlayersLeaderboardInGame : MonoBehaviour
         {
             if (isShow)
             {
-                coroutineResize = StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightShow)));
+                coroutineResize = StartCoroutine(RectTransformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightShow)));
             }
             else
             {
                 SetVisibleCells(false);
-                coroutineResize = StartCoroutine(RectTranformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightHide)));
+                coroutineResize = StartCoroutine(RectTransformTo(0.2f, new Vector2(rtBkg.sizeDelta.x, heightHide)));
             }
         }
         else
@@ -76,7 +76,7 @@ public class PlayersLeaderboardInGame : MonoBehaviour
             rtBkg.sizeDelta = new Vector2(rtBkg.sizeDelta.x, isShow ? heightShow : heightHide);
         }
     }
-    IEnumerator RectTranformTo(float time, Vector2 toSize)
+    IEnumerator RectTransformTo(float time, Vector2 toSize)
     {
         float currentTime = 0;
         Vector2 fromSize = rtBkg.sizeDelta;
