@@ -56,9 +56,9 @@ public class AutoGenerateGraph: MonoBehaviour
 
 	private void GeneratePoints()
 	{
-		GroundPlatform[] graphPoints=FindObjectsOfType<GroundPlatform>();
+		GroundPlatform[] groundPlatforms=FindObjectsOfType<GroundPlatform>();
 		GraphPrefabs graphPrefabs = GetComponent<GraphPrefabs>();
-		foreach (GroundPlatform groundPlatform in graphPoints)
+		foreach (GroundPlatform groundPlatform in groundPlatforms)
 		{
 			BoxCollider2D boxCollider2D=groundPlatform.GetComponent<BoxCollider2D>();
 			if (boxCollider2D)
@@ -138,8 +138,8 @@ public class AutoGenerateGraph: MonoBehaviour
 	private void TryRemovePoint(GraphPoint p)
 	{
 		GraphPrefabs graphPrefabs = GetComponent<GraphPrefabs>();
-		Vector2 p3=new Vector2(p.transform.position.x,p.transform.position.y+0.3f);
-		bool collider=Physics2D.OverlapCircle(p3,0.1f, graphPrefabs.groundLayerMask);
+		Vector2 point=new Vector2(p.transform.position.x,p.transform.position.y+0.3f);
+		bool collider=Physics2D.OverlapCircle(point,0.1f, graphPrefabs.groundLayerMask);
 		if (collider)
 		{
 			DestroyImmediate(p.gameObject);
@@ -167,16 +167,16 @@ public class AutoGenerateGraph: MonoBehaviour
 		listPoints.Add(p2);
 		// Casts at 0.1 above the points so the ground they stand on is not hit; each obstacle
 		// between the two ends adds a point borderCreatePoint before its near face.
-		RaycastHit2D[] findAll = Physics2D.RaycastAll(point1,point2-point1,Vector2.Distance(point1,point2), graphPrefabs.groundLayerMask);
-		foreach (RaycastHit2D raycastHit2D in findAll)
+		RaycastHit2D[] hitsForward = Physics2D.RaycastAll(point1,point2-point1,Vector2.Distance(point1,point2), graphPrefabs.groundLayerMask);
+		foreach (RaycastHit2D raycastHit2D in hitsForward)
 		{
 			GraphPoint graphPoint=CreateGraphPoint(new Vector3(raycastHit2D.point.x-graphPrefabs.borderCreatePoint,p1.transform.position.y,0));
 			listPoints.Add(graphPoint);
 		}
 		// Casting back from the far end finds the opposite faces of the same obstacles, so points
 		// land on both sides of each one.
-		RaycastHit2D[] ray2 = Physics2D.RaycastAll(point2,point1-point2,Vector2.Distance(point1,point2), graphPrefabs.groundLayerMask);
-		foreach (RaycastHit2D raycastHit2D in ray2)
+		RaycastHit2D[] hitsBack = Physics2D.RaycastAll(point2,point1-point2,Vector2.Distance(point1,point2), graphPrefabs.groundLayerMask);
+		foreach (RaycastHit2D raycastHit2D in hitsBack)
 		{
 			GraphPoint graphPoint=CreateGraphPoint(new Vector3(raycastHit2D.point.x+graphPrefabs.borderCreatePoint,p1.transform.position.y,0));
 			listPoints.Add(graphPoint);

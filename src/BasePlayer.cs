@@ -49,16 +49,16 @@ public class BasePlayer : Photon.PunBehaviour, IPunObservable {
     }
 
     public virtual void Start() {
-        float koefMaxEnergy = 1f;
+        float koefMaxHealth = 1f;
         if (UpgradesManager.instance) {
             if (IsUser()) {
-                koefMaxEnergy = 1f + UpgradesManager.instance.GetValueForUpgrade(UpgradeType.Player, UpgradeParamType.IncreasePlayerHealth) / 100f;
+                koefMaxHealth = 1f + UpgradesManager.instance.GetValueForUpgrade(UpgradeType.Player, UpgradeParamType.IncreasePlayerHealth) / 100f;
             }
             else {
-                koefMaxEnergy = 1f + UpgradesManager.instance.GetRandomValueForUpgrade(UpgradeType.Player, UpgradeParamType.IncreasePlayerHealth) / 100f;
+                koefMaxHealth = 1f + UpgradesManager.instance.GetRandomValueForUpgrade(UpgradeType.Player, UpgradeParamType.IncreasePlayerHealth) / 100f;
             }
         }
-        maxHealth = maxHealth * koefMaxEnergy;
+        maxHealth = maxHealth * koefMaxHealth;
 
         if (ModesManager.instance && ModesManager.instance.GetCurrentMode().modeGame == ModeGame.DeathMatch)
             if (photonView)

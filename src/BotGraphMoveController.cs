@@ -161,10 +161,10 @@ public class BotGraphMoveController : BasePlayer
         {
             // Random reaction delay of 0.1 to 0.5 s, used for both the shot and the aim turn.
             float delay = UnityEngine.Random.Range(minDelayToAction, maxDelayToAction);
-            float aa;
-            if (CheckRaycastAiming360(out aa))
+            float angle;
+            if (CheckRaycastAiming360(out angle))
             {
-                aimingAngle = aa;
+                aimingAngle = angle;
                 StartShootWithDelay(delay);
                 if (coroutineAiming != null)
                 {
@@ -285,18 +285,18 @@ public class BotGraphMoveController : BasePlayer
         Invoke(nameof(Respawn), 3);
     }
 
-    public bool CheckRaycastAiming360(out float aa)
+    public bool CheckRaycastAiming360(out float foundAngle)
     {
-        aa = 0;
+        foundAngle = 0;
         // 72 rays in 5 degree steps, counterclockwise from +x. The first angle that sees an enemy
-        // wins, and aa stays 0 if none does.
+        // wins, and foundAngle stays 0 if none does.
         for (float angle = 0; angle < 360; angle += 5.0f)
         {
             bool isAim = CheckRaycastAiming(new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad)));
             if (isAim)
             {
                 aimingAngle = angle;
-                aa = angle;
+                foundAngle = angle;
                 return true;
             }
         }
@@ -453,10 +453,10 @@ public class BotGraphMoveController : BasePlayer
 
             do
             {
-                float aa = Mathf.Lerp(fromAngle, toAngle, currentTime / duration);
+                float currentAngle = Mathf.Lerp(fromAngle, toAngle, currentTime / duration);
                 if (ragdoll)
                 {
-                    ragdoll.SetAimingAngle(aa);
+                    ragdoll.SetAimingAngle(currentAngle);
                 }
                 currentTime += Time.deltaTime;
                 yield return null;

@@ -29,11 +29,11 @@ public class BotPlayerGraph : BasePlayer {
         pointEnd = GraphManager.instance.GetNearPoint(MultiplayerGameManager.instance.targetForBot.position);
 
         path = GraphManager.instance.GetPath(pointBegin, pointEnd);
-        string n = "path = ";
-        foreach(int d in path) {
-            n += d + "  ";
+        string pathText = "path = ";
+        foreach(int index in path) {
+            pathText += index + "  ";
         }
-        Debug.Log(n);
+        Debug.Log(pathText);
 
         // currentIndex is still 0 here, so the bot is placed on the first point of the path; an
         // empty path throws at this index.

@@ -81,28 +81,28 @@ public class GraphCanvas : MonoBehaviour {
 
         List<GraphSaveData> list = new List<GraphSaveData>();
         foreach(GraphPoint p in points) {
-            GraphSaveData v = new GraphSaveData();
-            v.namePoint = p.name;
-            v.x = p.transform.position.x;
-            v.y = p.transform.position.y;
+            GraphSaveData pointData = new GraphSaveData();
+            pointData.namePoint = p.name;
+            pointData.x = p.transform.position.x;
+            pointData.y = p.transform.position.y;
 
-            List<GraphLinkSaveData> vL = new List<GraphLinkSaveData>();
+            List<GraphLinkSaveData> linksData = new List<GraphLinkSaveData>();
             foreach(LinkInfo l in p.linkPoints) {
                 // Only normal links are written, so other links are lost after a save and load.
                 if(l.isNormalLink) {
-                    GraphLinkSaveData g = new GraphLinkSaveData();
+                    GraphLinkSaveData linkData = new GraphLinkSaveData();
                     // Links are stored by target point name, so point names must be unique for the
                     // load to reconnect them.
-                    g.namePoint = l.linkPoint.name;
-                    g.nameMoveType = l.nameMoveType;
-                    g.timeMove = l.timeMove;
-                    g.isCheck = l.isCheck;
-                    g.isNormalLink = l.isNormalLink;
-                    vL.Add(g);
+                    linkData.namePoint = l.linkPoint.name;
+                    linkData.nameMoveType = l.nameMoveType;
+                    linkData.timeMove = l.timeMove;
+                    linkData.isCheck = l.isCheck;
+                    linkData.isNormalLink = l.isNormalLink;
+                    linksData.Add(linkData);
                 }
             }
-            v.linkPoints = vL;
-            list.Add(v);
+            pointData.linkPoints = linksData;
+            list.Add(pointData);
         }
 
         BinaryFormatter bf = new BinaryFormatter();

@@ -282,7 +282,7 @@ public class MultiplayerGameManager : Photon.PunBehaviour
         return ModesManager.instance.GetCurrentMode().modeGame == ModeGame.CaptureFlags ? teamFlags2 : teamKills2;
     }
 
-    public static Color GetColorFormTeam(int teamId)
+    public static Color GetColorFromTeam(int teamId)
     {
         if (teamId == 1)
             return new Color(40f / 255f, 229f / 255f, 106f / 255f);

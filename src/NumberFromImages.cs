@@ -35,18 +35,18 @@ public class NumberFromImages : MonoBehaviour {
             if (index >= images.Count) {
                 images.Add(CreateNewImage());
             }
-            Image i = images[index];
-            i.sprite = numbers[digit];
+            Image image = images[index];
+            image.sprite = numbers[digit];
 
             float ratio = numbers[digit].rect.width / numbers[digit].rect.height;
-            RectTransform r = i.GetComponent<RectTransform>();
-            r.localScale = Vector3.one;
-            r.sizeDelta = new Vector2(height * ratio, height);
-            r.pivot = new Vector2(1f, 0.5f);
-            r.anchoredPosition = new Vector2(deltaX, 0f);
+            RectTransform rt = image.GetComponent<RectTransform>();
+            rt.localScale = Vector3.one;
+            rt.sizeDelta = new Vector2(height * ratio, height);
+            rt.pivot = new Vector2(1f, 0.5f);
+            rt.anchoredPosition = new Vector2(deltaX, 0f);
 
             value = value / 10;
-            deltaX = deltaX - r.sizeDelta.x - spaceBetweenDigits;
+            deltaX = deltaX - rt.sizeDelta.x - spaceBetweenDigits;
 
             index++;
         }

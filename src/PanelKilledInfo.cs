@@ -24,27 +24,27 @@ public class PanelKilledInfo : MonoBehaviour
         
     }
 
-    public void AddedTextKilled(string str1, string str2, Sprite iconGun)
+    public void AddedTextKilled(string killerName, string killedName, Sprite iconGun)
     {
         TextKilledInfo tki = Instantiate(prefabTextKilledInfo, transform);
-        tki.SetText(str1, str2, iconGun);
+        tki.SetText(killerName, killedName, iconGun);
         RectTransform rt = tki.GetComponent<RectTransform>();
         rt.anchoredPosition = new Vector2(0, lastY);
         list.Add(rt);
     }
-    public void AddedTextFlag(BasePlayer pp, string postStr)
+    public void AddedTextFlag(BasePlayer player, string postStr)
     {
         // With no player given, the text uses team 1's colour and the name "Unknown".
         int playerTeam = 1;
         string playerName = "Unknown";
-        if (pp)
+        if (player)
         {
-            playerTeam = pp.teamId;
-            playerName = pp.playerName;
+            playerTeam = player.teamId;
+            playerName = player.playerName;
         }
-        TextMiddleInformation tki = Instantiate(prefabTextMiddleInformation, transform);
-        tki.SetText(playerName + " " + postStr, MultiplayerGameManager.GetColorFormTeam(playerTeam));
-        RectTransform rt = tki.GetComponent<RectTransform>();
+        TextMiddleInformation tmi = Instantiate(prefabTextMiddleInformation, transform);
+        tmi.SetText(playerName + " " + postStr, MultiplayerGameManager.GetColorFromTeam(playerTeam));
+        RectTransform rt = tmi.GetComponent<RectTransform>();
         rt.anchoredPosition = new Vector2(0, lastY);
         list.Add(rt);
     }

@@ -60,11 +60,11 @@ public class SinglePlayersLeaderboardInGame : PlayersLeaderboardInGame
             if (teamScores.Count > 0)
                 return teamScores[0];
             
-            TeamLeaderboardScore tps = Instantiate(prefabTeamLeaderboardScore, transform);
-            tps.SetTeamId(teamId);
-            teamScores.Add(tps);
+            TeamLeaderboardScore teamScore = Instantiate(prefabTeamLeaderboardScore, transform);
+            teamScore.SetTeamId(teamId);
+            teamScores.Add(teamScore);
 
-            return tps;
+            return teamScore;
         }
         else
         {
@@ -77,11 +77,11 @@ public class SinglePlayersLeaderboardInGame : PlayersLeaderboardInGame
                     return tls;
                 }
             }
-            TeamLeaderboardScore tps = Instantiate(prefabTeamLeaderboardScore, transform);
-            tps.SetTeamId(teamId);
-            teamScores.Add(tps);
+            TeamLeaderboardScore teamScore = Instantiate(prefabTeamLeaderboardScore, transform);
+            teamScore.SetTeamId(teamId);
+            teamScores.Add(teamScore);
 
-            return tps;
+            return teamScore;
         }
     }
     public override void AddedPlayer(BasePlayer player)

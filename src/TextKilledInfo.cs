@@ -28,12 +28,12 @@ public class TextKilledInfo : MonoBehaviour
         float offsetCenter = (textLeft.preferredWidth - textRight.preferredWidth) / 2;
 
         RectTransform rtIcon = imageIcon.GetComponent<RectTransform>();
-        RectTransform rt1 = textLeft.GetComponent<RectTransform>();
-        RectTransform rt2 = textRight.GetComponent<RectTransform>();
+        RectTransform rtLeft = textLeft.GetComponent<RectTransform>();
+        RectTransform rtRight = textRight.GetComponent<RectTransform>();
 
         rtIcon.anchoredPosition += Vector2.right * (offsetCenter);
-        rt1.anchoredPosition += Vector2.right * (offsetCenter);
-        rt2.anchoredPosition += Vector2.right * (offsetCenter);
+        rtLeft.anchoredPosition += Vector2.right * (offsetCenter);
+        rtRight.anchoredPosition += Vector2.right * (offsetCenter);
 
     }
     public void FinishAnimation()

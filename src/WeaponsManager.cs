@@ -279,9 +279,9 @@ public class WeaponsManager : MonoBehaviour {
                 {
                     if (part.namePart == namePart)
                     {
-                        foreach (WeaponSkinInfo i in part.skins)
+                        foreach (WeaponSkinInfo skin in part.skins)
                         {
-                            i.isSelected = i.name == info.name;
+                            skin.isSelected = skin.name == info.name;
                         }
                         break;
                     }

@@ -168,7 +168,7 @@ public class LeaderboardTests : SceneTest
         Assert.Equal(new[] { 0f, -30f }, kills.Select(k => k.GetComponent<RectTransform>().anchoredPosition.y));
         Assert.Equal(-60f, flag.GetComponent<RectTransform>().anchoredPosition.y);
         Assert.Equal(red.playerName + " TOOK THE FLAG", flag.GetComponent<Text>().text);
-        Assert.Equal(MultiplayerGameManager.GetColorFormTeam(2), flag.GetComponent<Text>().color);
+        Assert.Equal(MultiplayerGameManager.GetColorFromTeam(2), flag.GetComponent<Text>().color);
         Assert.Equal((user.playerName, bots[1].playerName), (kills[1].textLeft.text, kills[1].textRight.text));
 
         kills[0].FinishAnimation();
